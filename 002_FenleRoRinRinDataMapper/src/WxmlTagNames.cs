@@ -1,5 +1,4 @@
 using FenleRo.Rin.DataModel;
-using FenleRo.Rin.DataModel.Wxml;
 using FenleRo.Rin.RinPlayerContracts;
 
 namespace FenleRo.Rin.RinDataMapper

@@ -88,6 +88,8 @@ namespace GarboChess
 
         public void MakeMove(ushort move)
         {
+            // 0 is what Search returns when the side to move has no move: nothing is played.
+            if (move == 0) return;
             int from = MoveFrom(move), to = MoveTo(move), piece = board[from], type = piece & 7;
             // En passant takes the pawn beside the mover, one row behind the square it lands on.
             int captureSquare = type == Pawn && to == enPassant ? to + (ToMove == White ? 8 : -8) : to;

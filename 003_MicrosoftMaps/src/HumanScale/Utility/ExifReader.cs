@@ -419,13 +419,14 @@ namespace Microsoft.Maps.HumanScale.Utility
                 return Encoding.UTF8.GetString(buffer, 0, itemCount - 1);
             }
 
-            // Switch bytes if file endian is different from machine endian
+            // Switch bytes if file endian is different from machine endian, number by number (a ratio holds two)
+            itemSize = sizeOfType[type];
             if (bigendian == BitConverter.IsLittleEndian && itemSize > 1)
             {
                 int i = 0;
                 int j = 0;
 
-                while (i < itemCount)
+                while (j < length)
                 {
                     int k = j;
                     int l = j + itemSize - 1;
