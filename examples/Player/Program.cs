@@ -10,6 +10,8 @@ namespace Player
             string mode = args.Length > 0 ? args[0] : string.Empty;
             if (mode == "wxml")
                 return WxmlMode.Run(args);
+            if (mode == "chess")
+                return ChessMode.Run(args);
 
             Console.Error.WriteLine("usage: Player wxml MEDIA LAYOUT [TITLE [YEAR [AUTHOR]]] | Player chess KEYFRAMES [--author]");
             return 2;

@@ -112,6 +112,7 @@ namespace System.Windows.Controls
 
     public class TextBlock : FrameworkElement
     {
+        public TextBlock() { Text = string.Empty; }
         public string Text { get; set; }
         public Brush Foreground { get; set; }
         public double FontSize { get; set; }
@@ -125,6 +126,7 @@ namespace System.Windows.Controls
 
     public class TextBox : Control
     {
+        public TextBox() { Text = string.Empty; }
         public string Text { get; set; }
     }
 

@@ -138,8 +138,3 @@ namespace System.Windows.Input
     }
 }
 
-// Namespaces that 001's files name in using directives without using a type of them.
-namespace System.Windows.Documents { internal class Unused { } }
-namespace System.Windows.Ink { internal class Unused { } }
-namespace System.Windows.Media.Animation { internal class Unused { } }
-namespace System.Windows.Resources { internal class Unused { } }

@@ -60,7 +60,10 @@ namespace System.Windows.Markup
             const string ClrNamespace = "clr-namespace:";
             readonly Assembly localAssembly;
 
+            // Only this assembly's XmlnsDefinitions are read: a scan of every loaded assembly fails in
+            // Mono when one is loaded twice, as in a test host.
             public PageSchemaContext(Assembly localAssembly)
+                : base(new[] { typeof(XamlReader).Assembly })
             {
                 this.localAssembly = localAssembly;
             }

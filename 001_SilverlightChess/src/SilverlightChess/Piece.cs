@@ -1,8 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Media.Animation;
 using System.Windows.Markup;
-using System.Windows.Resources;
 using System.IO;
 
 namespace SilverlightChess
