@@ -168,6 +168,12 @@ public class ChessTests
         session.Seek(0, "missing");
         Assert.Equal(Start, session.Fen);
         Assert.Empty(session.Moves);
+
+        // Only the newest moves list answers selections on the list box.
+        object listBox = ((System.Windows.FrameworkElement)session.Stream).FindName("listBoxMoves");
+        var selectionChanged = (System.Delegate)typeof(System.Windows.Controls.Primitives.Selector)
+            .GetField("SelectionChanged", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(listBox);
+        Assert.Single(selectionChanged.GetInvocationList());
     }
 
     [Fact]

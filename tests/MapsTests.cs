@@ -281,6 +281,15 @@ namespace Tests
             Assert.Empty(cancelled);
             pool.CancelRequest("tile", d, cancelled.Add);
             Assert.Equal(new object[] { "request 2" }, cancelled);
+
+            // After the cancel the same key starts a new request; the cancelled one's late result
+            // reaches no one.
+            var e = new AsyncResult<string>(null, null);
+            pool.BeginRequest("tile", e, begin);
+            Assert.Equal(3, begun);
+            pool.EndRequest("tile", "image 3");
+            pool.EndRequest("tile", "image 2");
+            Assert.Equal("image 3", e.GetResult<string>());
         }
 
         // ---- collections ----
@@ -296,6 +305,8 @@ namespace Tests
             Assert.Equal(new[] { 1, 1, 3, 5 }, sorted);
             Assert.Equal(2, sorted.IndexOf(3));
             Assert.Equal(-1, sorted.IndexOf(4));
+            Assert.Throws<ArgumentOutOfRangeException>(() => sorted.RemoveAt(sorted.IndexOf(4)));
+            Assert.Equal(new[] { 1, 1, 3, 5 }, sorted);
             Assert.Throws<InvalidOperationException>(() => sorted[0] = 9);
 
             SortedCollection<int>.Enumerator<int> e = sorted.GetEnumerator();

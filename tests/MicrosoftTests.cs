@@ -26,20 +26,21 @@ public class MicrosoftTests
     public void XamlConvertsToHtml()
     {
         INode root = DataParser.LoadChildFromXamlNode(FlowDocumentStart
-            + "<Paragraph>a <Run FontWeight=\"Bold\" FontStyle=\"Italic\">b</Run>"
+            + "<Paragraph>a <Run FontWeight=\"Bold\" FontStyle=\"Italic\">b</Run><Run FontWeight=\"Normal\" FontStyle=\"Normal\">n</Run>"
             + "<Hyperlink NavigateUri=\"u\" TargetName=\"t\">c</Hyperlink></Paragraph></FlowDocument>");
 
-        Assert.Equal("<div><p>a <i><b>b</b></i><a href=\"u\" target=\"t\">c</a></p></div>", root.ToHtmlString());
+        Assert.Equal("<div><p>a <i><b>b</b></i>n<a href=\"u\" target=\"t\">c</a></p></div>", root.ToHtmlString());
     }
 
     [Fact]
-    public void NestedBoldItalicBecomeOneRun()
+    public void NestedBoldItalicBecomeOneRunOnlyWhenAlone()
     {
-        var run = Assert.IsType<Run>(DataParser.LoadChildFromHtmlNode("<b>x<i>y</i></b>"));
+        var run = Assert.IsType<Run>(DataParser.LoadChildFromHtmlNode("<b><i>y</i></b>"));
 
         Assert.Equal("Bold", run.FontWeight);
         Assert.Equal("Italic", run.FontStyle);
-        Assert.Equal("<i><b>xy</b></i>", run.ToHtmlString());
+        Assert.Equal("<i><b>y</b></i>", run.ToHtmlString());
+        Assert.Equal("<b>x<i>y</i></b>", DataParser.LoadChildFromHtmlNode("<b>x<i>y</i></b>").ToHtmlString());
     }
 
     [Fact]
@@ -130,7 +131,8 @@ public class MicrosoftTests
 
         Assert.Same(first, list.Find("Id", "x").DictionaryValue);
         Assert.Null(list.Find("Id", "y"));
-        list.Add(new ESDataObject("not a dictionary"));
-        Assert.Throws<InvalidCastException>(() => list.Find("Id", "y"));
+        list.Insert(0, new ESDataObject("not a dictionary"));
+        list.Insert(0, new ESDataObject());
+        Assert.Same(first, list.Find("Id", "x").DictionaryValue);
     }
 }

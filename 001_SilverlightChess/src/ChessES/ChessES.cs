@@ -91,7 +91,9 @@ namespace ChessES
             // keyframe at this offset starts from the initial position.
             ResetUserInterface();
             InitKeyframes(keyframeSequenceName);
-            // Rebuilds the list so it shows the moves of the sequence just loaded.
+            // Rebuilds the list so it shows the moves of the sequence just loaded; the old one stops
+            // answering selections.
+            movesList.Detach();
             movesList = new MovesList(this.listBoxMoves, this.keyframes, this.orchestrator, this);
             Seek(offset);
         }
@@ -104,6 +106,8 @@ namespace ChessES
         {
             orchestrator.PauseNarrativeForExplore();
             orchestrator.OnESEvent(this, "InteractionActivatedEvent", null);
+            // A click on the board would bubble up to this control and run the handler again.
+            e.Handled = true;
         }
 
         /// <summary>
@@ -217,6 +221,14 @@ namespace ChessES
             this.chessES = chessES;
             this.movesListBox.SelectionChanged += new SelectionChangedEventHandler(movesListBox_SelectionChanged);
             LoadMoves();
+        }
+
+        /// <summary>
+        /// Detaches this list from the list box, once a new MovesList takes it over.
+        /// </summary>
+        public void Detach()
+        {
+            this.movesListBox.SelectionChanged -= new SelectionChangedEventHandler(movesListBox_SelectionChanged);
         }
 
         /// <summary>

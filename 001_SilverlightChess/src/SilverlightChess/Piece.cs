@@ -17,6 +17,7 @@ namespace SilverlightChess
             // The embedded resource must be XAML whose root element is a Canvas, or this cast
             // fails.
             graphic = (Canvas)XamlReader.Load(sr.ReadToEnd());
+            sr.Dispose();
             this.Content = graphic;
             // Clicks reach the square underneath instead of the piece.
             this.IsHitTestVisible = false;

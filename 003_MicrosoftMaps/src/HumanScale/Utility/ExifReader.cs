@@ -140,9 +140,8 @@ namespace Microsoft.Maps.HumanScale.Utility
 
                         foreach (KeyValuePair<int, object> value in exif)
                         {
-                            // Dictionary.Add throws ArgumentException if a second EXIF segment
-                            // yields a key already present.
-                            metadata.Add(value.Key, value.Value);
+                            // A tag that a later EXIF segment repeats takes the later value.
+                            metadata[value.Key] = value.Value;
                         }
 
                         input.Seek(next + size, SeekOrigin.Begin);

@@ -86,6 +86,13 @@ namespace Microsoft.Maps.HumanScale.Utility
                 this.outstandingRequests.Remove(key);
             }
 
+            // A request that its last waiter cancelled has no record left: its late result has no
+            // one to reach.
+            if (request == null)
+            {
+                return;
+            }
+
             // Callbacks run outside the lock, so a completion callback may call back into the
             // pool. Every waiter receives the same result instance.
             foreach (AsyncResult<TResult> asyncResult in request.Callbacks)
@@ -116,8 +123,13 @@ namespace Microsoft.Maps.HumanScale.Utility
                         request.Callbacks.Remove(asyncResult);
                     }
 
-                    // No one needs the result.
+                    // No one needs the result: the record goes, so a later BeginRequest starts a new
+                    // request.
                     resultFound = request.Callbacks.Count == 0;
+                    if (resultFound)
+                    {
+                        this.outstandingRequests.Remove(key);
+                    }
                 }
             }
 

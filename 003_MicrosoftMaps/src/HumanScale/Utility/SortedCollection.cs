@@ -138,7 +138,7 @@ namespace Microsoft.Maps.HumanScale.Utility
         /// <param name="index">Index of the item to remove.</param>
         public void RemoveAt(int index)
         {
-            if (index >= size)
+            if (index < 0 || index >= size)
             {
                 throw new ArgumentOutOfRangeException("index");
             }

@@ -50,7 +50,10 @@ namespace Microsoft.Maps.HumanScale.Utility
 
             set
             {
-                this.list.Capacity = value;
+                lock (this.list)
+                {
+                    this.list.Capacity = value;
+                }
             }
         }
 

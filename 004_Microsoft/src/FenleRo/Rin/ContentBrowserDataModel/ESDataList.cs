@@ -43,10 +43,9 @@ namespace FenleRo.Rin.ContentBrowserDataModel
         /// <returns>ESDataObject</returns>
         public ESDataObject Find(string id, string matchingValue)
         {
-            // DictionaryValue throws for any element that is not a dictionary, so the list must
-            // hold only dictionaries; the != null checks never stop a non-dictionary. Entries
-            // missing id are skipped through the indexer's null return, and the first match wins.
-            var item = (from i in this where (i.DictionaryValue != null) && (i.DictionaryValue[id] != null) && (i.DictionaryValue[id].StringValue != null) && i.DictionaryValue[id].StringValue.Equals(matchingValue) select i).FirstOrDefault();
+            // Elements that are not dictionaries are skipped, and so are entries missing id,
+            // through the indexer's null return; the first match wins.
+            var item = (from i in this where (i.Value is ESDataDictionary) && (i.DictionaryValue[id] != null) && (i.DictionaryValue[id].StringValue != null) && i.DictionaryValue[id].StringValue.Equals(matchingValue) select i).FirstOrDefault();
             return item;
         }
     }

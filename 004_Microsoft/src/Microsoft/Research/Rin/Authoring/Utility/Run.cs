@@ -33,6 +33,11 @@ namespace Microsoft.Research.Rin.Authoring.Utility
         private const string Bold = "Bold";
 
         /// <summary>
+        /// Normal style or weight string declaration
+        /// </summary>
+        private const string Normal = "Normal";
+
+        /// <summary>
         /// Gets or sets Font style
         /// </summary>
         public string FontStyle { get; set; }
@@ -93,9 +98,10 @@ namespace Microsoft.Research.Rin.Authoring.Utility
                 {
                     bool toContinue = false;
 
-                    // A nested tag of the other kind, as in <b><i>x</i></b>, is folded into this
-                    // run: both styles are set and the inner children are added directly, so one
-                    // Run holds bold and italic.
+                    // A nested tag of the other kind that is the only node, as in <b><i>x</i></b>,
+                    // is folded into this run: both styles are set and the inner children are added
+                    // directly, so one Run holds bold and italic. Beside other nodes it stays a
+                    // child Run.
                     if (n is XElement)
                     {
                         XElement xElement = (XElement)n;
@@ -105,7 +111,7 @@ namespace Microsoft.Research.Rin.Authoring.Utility
                             case "i":
                                 // The merge needs the outer style already set; a nested tag of the
                                 // same kind, or <i> inside <i>, is added as a separate child Run.
-                                if (!string.IsNullOrEmpty(this.FontWeight))
+                                if (!string.IsNullOrEmpty(this.FontWeight) && elementNode.Nodes().Count() == 1)
                                 {
                                     this.FontStyle = Run.Italics;
                                     toContinue = true;
@@ -122,7 +128,7 @@ namespace Microsoft.Research.Rin.Authoring.Utility
                                 }
 
                             case "b":
-                                if (!string.IsNullOrEmpty(this.FontStyle))
+                                if (!string.IsNullOrEmpty(this.FontStyle) && elementNode.Nodes().Count() == 1)
                                 {
                                     this.FontWeight = Run.Bold;
                                     toContinue = true;
@@ -178,10 +184,10 @@ namespace Microsoft.Research.Rin.Authoring.Utility
         /// <returns>html format string</returns>
         public string ToHtmlString()
         {
-            // Any non-empty style value turns into <i>, and any non-empty weight into <b>, so
-            // values such as "Normal" still produce tags.
+            // Any non-empty style value other than "Normal" turns into <i>, and likewise any weight
+            // into <b>.
             string iTextFormat;
-            if (!string.IsNullOrEmpty(this.FontStyle))
+            if (!string.IsNullOrEmpty(this.FontStyle) && this.FontStyle != Run.Normal)
             {
                 iTextFormat = "<i>{0}</i>";
             }
@@ -191,7 +197,7 @@ namespace Microsoft.Research.Rin.Authoring.Utility
             }
 
             string bTextFormat;
-            if (!string.IsNullOrEmpty(this.FontWeight))
+            if (!string.IsNullOrEmpty(this.FontWeight) && this.FontWeight != Run.Normal)
             {
                 bTextFormat = "<b>{0}</b>";
             }
