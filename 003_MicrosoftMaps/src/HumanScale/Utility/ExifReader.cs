@@ -422,7 +422,6 @@ namespace Microsoft.Maps.HumanScale.Utility
             itemSize = sizeOfType[type];
             if (bigendian == BitConverter.IsLittleEndian && itemSize > 1)
             {
-                int i = 0;
                 int j = 0;
 
                 while (j < length)
@@ -439,7 +438,6 @@ namespace Microsoft.Maps.HumanScale.Utility
                         l--;
                     }
 
-                    i++;
                     j += itemSize;
                 }
             }
