@@ -20,7 +20,7 @@ namespace Microsoft.Maps.MapExtensions
         /// <summary>
         /// Position of the next write in the array.
         /// </summary>
-        private int p;
+        private int position;
 
         /// <summary>
         /// Value array.
@@ -57,7 +57,7 @@ namespace Microsoft.Maps.MapExtensions
 
             this.size = size;
             this.array = new double[size];
-            // The initial value counts as the first sample in slot 0, with p left at 0. Example:
+            // The initial value counts as the first sample in slot 0, with position left at 0. Example:
             // size 3, initial 6, then Add(9) gives (6 + 9) / 2 = 7.5.
             this.array[0] = initialValue;
             this.sum = initialValue;
@@ -72,10 +72,10 @@ namespace Microsoft.Maps.MapExtensions
         [SuppressMessage("Microsoft.Performance", "CA1805:DoNotInitializeUnnecessarily")]
         public MovingAverage(int size) : this(size, 0.0)
         {
-            // p of -1 makes the first Add write slot 0, so the 0.0 placeholder is overwritten
+            // A position of -1 makes the first Add write slot 0, so the 0.0 placeholder is overwritten
             // rather than averaged in. Average reads 0 until then.
             this.fullArray = false;
-            this.p = -1;
+            this.position = -1;
         }
 
         /// <summary>
@@ -100,22 +100,22 @@ namespace Microsoft.Maps.MapExtensions
                 if (!this.fullArray)
                 {
                      // Current size < element, also the current position.
-                    if (++this.p >= size)
+                    if (++this.position >= size)
                     {
                         // The array has reached full size.
                         this.fullArray = true;
 
                         // Start over.
-                        this.p = 0;
+                        this.position = 0;
                     }
                     else
                     {
                         // Adding the elements until the first rollover.
-                        this.array[this.p] = value;
+                        this.array[this.position] = value;
                         this.sum += value;
-                        // Divides by the number of samples stored so far; p is the index of the
+                        // Divides by the number of samples stored so far; position is the index of the
                         // newest one.
-                        this.avg = this.sum / (this.p + 1);
+                        this.avg = this.sum / (this.position + 1);
 
                         // Done, computed on partial data set.
                         return;
@@ -123,20 +123,20 @@ namespace Microsoft.Maps.MapExtensions
                 }
 
                 // Array is full. Can do normal computation.
-                this.sum -= this.array[this.p];
-                // p points at the oldest sample, whose value was just removed from the sum.
+                this.sum -= this.array[this.position];
+                // The position points at the oldest sample, whose value was just removed from the sum.
                 // Example: size 3 holding 1, 2, 3 with sum 6; Add(4) replaces 1, giving sum 9 and
                 // average 3.
-                this.array[this.p] = value;
+                this.array[this.position] = value;
                 this.sum += value;
 
                 // Values after the fisrt rollover are computed on the exact set (size).
                 this.avg = this.sum / this.size;
 
                 // Next position to modify.
-                if (++this.p >= size)
+                if (++this.position >= size)
                 {
-                    this.p = 0;
+                    this.position = 0;
                 }
             }
         }
@@ -146,7 +146,7 @@ namespace Microsoft.Maps.MapExtensions
         /// </summary>
         /// <param name="arraySize">The size of the array.</param>
         /// <returns>The size in bytes of the MovingAverage class and its array member.</returns>
-        /// <remarks>MovingAverage overhead = reference (8) + array size (8 * n) + double avg (8) + double sum (8) + bool fullArray (1) + int p (4)</remarks>
+        /// <remarks>MovingAverage overhead = reference (8) + array size (8 * n) + double avg (8) + double sum (8) + bool fullArray (1) + int position (4)</remarks>
         [SuppressMessage("Microsoft.Usage", "CA2233:OperationsShouldNotOverflow", MessageId = "8*arraySize")]
         public static int Size(int arraySize)
         {

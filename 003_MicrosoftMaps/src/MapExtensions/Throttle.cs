@@ -58,9 +58,9 @@ namespace Microsoft.Maps.MapExtensions
             // This is the remaining wait before the next run is allowed. Example: interval 100 ms
             // and last run 30 ms ago gives 70 ms. The first call always runs because _lastCall
             // starts at MinValue.
-            TimeSpan elapsed = _interval - (now - _lastCall);
+            TimeSpan remaining = _interval - (now - _lastCall);
 
-            if (elapsed <= TimeSpan.Zero)
+            if (remaining <= TimeSpan.Zero)
             {
                 throttled();
                 _lastCall = now;
@@ -70,7 +70,7 @@ namespace Microsoft.Maps.MapExtensions
                 // A newer delegate replaces any pending one, so only the last call within the
                 // interval runs.
                 _throttled = throttled;
-                _timer.Interval = elapsed;
+                _timer.Interval = remaining;
                 _timer.Start();
             }
         }

@@ -94,14 +94,14 @@ namespace Microsoft.Maps.HumanScale.Utility
                 long2 *= 0.017453292519943295;
 
                 // calculation of the great-circle distance using the spherical law of cosines
-                double tmpResult = Math.Sin(lat1) * Math.Sin(lat2) + Math.Cos(lat1) * Math.Cos(lat2) * Math.Cos(long1 - long2);
+                double cosine = Math.Sin(lat1) * Math.Sin(lat2) + Math.Cos(lat1) * Math.Cos(lat2) * Math.Cos(long1 - long2);
                 // Rounding can push the cosine slightly outside [-1, 1], where Math.Acos returns
                 // NaN.
-                tmpResult = Utility.DoubleHelper.Clip(tmpResult, -1, 1);
+                cosine = Utility.DoubleHelper.Clip(cosine, -1, 1);
 
                 // The central angle in radians times the sphere radius gives the arc length in
                 // meters.
-                return 6378100.0 * Math.Acos(tmpResult);
+                return 6378100.0 * Math.Acos(cosine);
             }
         }
 

@@ -110,7 +110,7 @@ namespace Microsoft.Maps.HumanScale.Utility
         /// <param name="cancelAction">Action to cancel the service request.</param>
         public void CancelRequest(TKey key, AsyncResult<TResult> asyncResult, Action<object> cancelAction)
         {
-            bool resultFound = false;
+            bool noCallerLeft = false;
             OutstandingRequest request = null;
             lock (this.outstandingRequests)
             {
@@ -125,8 +125,8 @@ namespace Microsoft.Maps.HumanScale.Utility
 
                     // No one needs the result: the record goes, so a later BeginRequest starts a new
                     // request.
-                    resultFound = request.Callbacks.Count == 0;
-                    if (resultFound)
+                    noCallerLeft = request.Callbacks.Count == 0;
+                    if (noCallerLeft)
                     {
                         this.outstandingRequests.Remove(key);
                     }
@@ -134,7 +134,7 @@ namespace Microsoft.Maps.HumanScale.Utility
             }
 
             // cancel the request.
-            if (resultFound && cancelAction != null)
+            if (noCallerLeft && cancelAction != null)
             {
                 // Reached only when no waiter still wants the result. Runs outside the lock and
                 // receives the State returned by the begin action.

@@ -408,12 +408,12 @@ namespace Microsoft.Maps.HumanScale.Utility
             {
                 // Capacity doubles starting at 4 (0, 4, 8, 16), or jumps straight to min when
                 // doubling is not enough.
-                int num = (this.items.Length == 0) ? 4 : (this.items.Length * 2);
-                if (num < min)
+                int newCapacity = (this.items.Length == 0) ? 4 : (this.items.Length * 2);
+                if (newCapacity < min)
                 {
-                    num = min;
+                    newCapacity = min;
                 }
-                Capacity = num;
+                Capacity = newCapacity;
             }
         }
 

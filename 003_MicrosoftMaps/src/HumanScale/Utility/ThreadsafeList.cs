@@ -306,12 +306,9 @@ namespace Microsoft.Maps.HumanScale.Utility
         /// </summary>
         void ICollection.CopyTo(Array array, int arrayIndex)
         {
-            ICollection collection;
-
             lock (this.list)
             {
-                collection = this.list;
-                collection.CopyTo(array, arrayIndex);
+                ((ICollection)this.list).CopyTo(array, arrayIndex);
             }
         }
 
@@ -329,8 +326,7 @@ namespace Microsoft.Maps.HumanScale.Utility
         {
             get
             {
-                IList innerList = this.list;
-                return ((ICollection)innerList).SyncRoot;
+                return ((ICollection)this.list).SyncRoot;
             }
         }
 
@@ -348,56 +344,41 @@ namespace Microsoft.Maps.HumanScale.Utility
         /// </summary>
         int IList.Add(object item)
         {
-            IList list;
-
             lock (this.list)
             {
-                list = this.list;
-                return list.Add(item);
+                return ((IList)this.list).Add(item);
             }
         }
 
         bool IList.Contains(object item)
         {
-            IList list;
-
             lock (this.list)
             {
-                list = this.list;
-                return list.Contains(item);
+                return ((IList)this.list).Contains(item);
             }
         }
 
         int IList.IndexOf(object item)
         {
-            IList list;
-
             lock (this.list)
             {
-                list = this.list;
-                return list.IndexOf(item);
+                return ((IList)this.list).IndexOf(item);
             }
         }
 
         void IList.Insert(int index, object item)
         {
-            IList list;
-
             lock (this.list)
             {
-                list = this.list;
-                list.Insert(index, item);
+                ((IList)this.list).Insert(index, item);
             }
         }
 
         void IList.Remove(object item)
         {
-            IList list;
-
             lock (this.list)
             {
-                list = this.list;
-                list.Remove(item);
+                ((IList)this.list).Remove(item);
             }
         }
 
@@ -421,12 +402,9 @@ namespace Microsoft.Maps.HumanScale.Utility
 
             set
             {
-                IList list;
-
                 lock (this.list)
                 {
-                    list = this.list;
-                    list[index] = value;
+                    ((IList)this.list)[index] = value;
                 }
             }
         }

@@ -56,7 +56,7 @@ namespace Microsoft.Maps.HumanScale.Utility
 
             // At latitude 0 and longitude 0 both angles are pi/2. At the north pole the X rotation
             // angle is 0.
-            Matrix4x4D rotation = Matrix4x4D.RotationX((double)(Math.PI / 2 - (location.Latitude * (Math.PI / 180)))) * Matrix4x4D.RotationZ((double)(Math.PI / 2 + (location.Longitude * (Math.PI / 180))));
+            Matrix4x4D rotation = Matrix4x4D.RotationX(Math.PI / 2 - (location.Latitude * (Math.PI / 180))) * Matrix4x4D.RotationZ(Math.PI / 2 + (location.Longitude * (Math.PI / 180)));
 
             return new Orientation(LookAtLookUp.Transform(orientation.LookAtLookUp, rotation));
         }
@@ -76,7 +76,7 @@ namespace Microsoft.Maps.HumanScale.Utility
 
             // Rotates by pi/2 minus latitude about X and pi/2 plus longitude about Z, both in
             // radians. Altitude does not affect the rotation.
-            return Matrix4x4D.RotationX((double)(Math.PI / 2 - (location.Latitude * (Math.PI / 180)))) * Matrix4x4D.RotationZ((double)(Math.PI / 2 + (location.Longitude * (Math.PI / 180))));
+            return Matrix4x4D.RotationX(Math.PI / 2 - (location.Latitude * (Math.PI / 180))) * Matrix4x4D.RotationZ(Math.PI / 2 + (location.Longitude * (Math.PI / 180)));
         }
 
         /// <summary>
@@ -110,12 +110,12 @@ namespace Microsoft.Maps.HumanScale.Utility
         {
             double dlat;
             double dlon;
-            double altitudeQuirk;
+            double altitude;
 
             // FromGlobal returns radians and ellipsoid height. The Location is tagged Ellipsoid so
             // the result can be passed back to LatLonAltToGlobalXyz.
-            DatumWGS84.Instance.FromGlobal(vector.X, vector.Y, vector.Z, out dlat, out dlon, out altitudeQuirk);
-            return new Location(dlat * (180 / Math.PI), dlon * (180 / Math.PI), altitudeQuirk, AltitudeReference.Ellipsoid);
+            DatumWGS84.Instance.FromGlobal(vector.X, vector.Y, vector.Z, out dlat, out dlon, out altitude);
+            return new Location(dlat * (180 / Math.PI), dlon * (180 / Math.PI), altitude, AltitudeReference.Ellipsoid);
         }
 
         /// <summary>
