@@ -31,15 +31,15 @@ namespace Microsoft.Research.Rin.Authoring.Utility
         private static XName flowDocument = xmlns + "FlowDocument";
 
         /// <summary>
-        /// Convert html string back to InNode format
+        /// Convert html string back to INode
         /// </summary>
         /// <param name="node">html string</param>
-        /// <returns>minNode pair</returns>
+        /// <returns>INode</returns>
         public static INode LoadChildFromHtmlNode(string node)
         {
             // A null or empty string yields null rather than an exception, and so does malformed
             // markup.
-            INode inNodePair;
+            INode loadedNode;
 
             if (!string.IsNullOrEmpty(node))
             {
@@ -48,59 +48,59 @@ namespace Microsoft.Research.Rin.Authoring.Utility
                     // XElement.Parse needs a single root element; a bare text string fails here
                     // and returns null.
                     XElement element = XElement.Parse(node);
-                    inNodePair = DataParser.LoadChildFromHtmlNode(element);
+                    loadedNode = DataParser.LoadChildFromHtmlNode(element);
                 }
                 catch (XmlException e)
                 {
                     // The message is passed as the category argument of Debug.WriteLine, so
                     // "XmlError" is the text written.
                     Debug.WriteLine("XmlError", e.Message);
-                    inNodePair = null;
+                    loadedNode = null;
                 }
             }
             else
             {
-                inNodePair = null;
+                loadedNode = null;
             }
 
-            return inNodePair;
+            return loadedNode;
         }
 
         /// <summary>
-        /// Conversion of xaml string to InNode pair
+        /// Conversion of xaml string to INode
         /// </summary>
         /// <param name="node">xaml string format</param>
-        /// <returns>InNode pairt</returns>
+        /// <returns>INode</returns>
         public static INode LoadChildFromXamlNode(string node)
         {
-            INode inNodePair;
+            INode loadedNode;
 
             if (!string.IsNullOrEmpty(node))
             {
                 try
                 {
                     XElement element = XElement.Parse(node);
-                    inNodePair = DataParser.LoadChildFromXamlNode(element);
+                    loadedNode = DataParser.LoadChildFromXamlNode(element);
                 }
                 catch (XmlException e)
                 {
                     Debug.WriteLine("XmlError", e.Message);
-                    inNodePair = null;
+                    loadedNode = null;
                 }
             }
             else
             {
-                inNodePair = null;
+                loadedNode = null;
             }
 
-            return inNodePair;
+            return loadedNode;
         }
 
         /// <summary>
-        /// Conversion of Xaml string to InNode pair
+        /// Conversion of Xaml string to INode
         /// </summary>
         /// <param name="node">xaml XObject format</param>
-        /// <returns>minNode Pair</returns>
+        /// <returns>INode</returns>
         public static INode LoadChildFromXamlNode(XObject node)
         {
             // Elements are matched by their fully qualified name, so a Run without the
@@ -137,10 +137,10 @@ namespace Microsoft.Research.Rin.Authoring.Utility
         }
 
         /// <summary>
-        /// Conversion of Html string to InNode pair
+        /// Conversion of Html string to INode
         /// </summary>
         /// <param name="node">XObject format</param>
-        /// <returns>InNode pair</returns>
+        /// <returns>INode</returns>
         public static INode LoadChildFromHtmlNode(XObject node)
         {
             if (node is XElement)

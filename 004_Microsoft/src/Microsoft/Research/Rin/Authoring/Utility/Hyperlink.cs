@@ -119,7 +119,7 @@ namespace Microsoft.Research.Rin.Authoring.Utility
         /// <returns>html type of string</returns>
         public string ToHtmlString()
         {
-            string hyperliks = "<a href=\"{0}\" target=\"{1}\">{2}</a>";
+            string hyperlinkFormat = "<a href=\"{0}\" target=\"{1}\">{2}</a>";
             StringBuilder insideHyper = new StringBuilder();
             foreach (var item in this.Children)
             {
@@ -128,7 +128,7 @@ namespace Microsoft.Research.Rin.Authoring.Utility
 
             // Href and target are escaped for the double-quoted attribute; the children were
             // escaped by their own conversion.
-            return string.Format(hyperliks, Hyperlink.EscapeAttribute(this.Href), Hyperlink.EscapeAttribute(this.TargetValue), insideHyper.ToString());
+            return string.Format(hyperlinkFormat, Hyperlink.EscapeAttribute(this.Href), Hyperlink.EscapeAttribute(this.TargetValue), insideHyper.ToString());
         }
 
         /// <summary>
@@ -156,14 +156,14 @@ namespace Microsoft.Research.Rin.Authoring.Utility
         {
             // Both attributes are always written, even when empty, and xml:space keeps spaces in
             // the link text.
-            string hyperliks = "<Hyperlink NavigateUri=\"{0}\" TargetName=\"{1}\" xml:space=\"preserve\">{2}</Hyperlink>";
+            string hyperlinkFormat = "<Hyperlink NavigateUri=\"{0}\" TargetName=\"{1}\" xml:space=\"preserve\">{2}</Hyperlink>";
             StringBuilder insideHyper = new StringBuilder();
             foreach (var item in this.Children)
             {
                 insideHyper.Append(item.ToXamlString());
             }
 
-            return string.Format(hyperliks, Hyperlink.EscapeAttribute(this.Href), Hyperlink.EscapeAttribute(this.TargetValue), insideHyper.ToString());
+            return string.Format(hyperlinkFormat, Hyperlink.EscapeAttribute(this.Href), Hyperlink.EscapeAttribute(this.TargetValue), insideHyper.ToString());
         }
     }
 }

@@ -34,7 +34,7 @@ namespace Microsoft.Research.Rin.Authoring.Utility
         }
 
         /// <summary>
-        /// Gets or sets  InNode pairts
+        /// Gets or sets the child nodes
         /// </summary>
         public List<INode> Children { get; set; }
 
@@ -72,13 +72,13 @@ namespace Microsoft.Research.Rin.Authoring.Utility
         {
             // The output never carries attributes, so any style on the source element is not kept.
             string pHtmlFormat = "<p>{0}</p>";
-            StringBuilder InsideP = new StringBuilder();
+            StringBuilder insideParagraph = new StringBuilder();
             foreach (var item in this.Children)
             {
-                InsideP.Append(item.ToHtmlString());
+                insideParagraph.Append(item.ToHtmlString());
             }
 
-            return string.Format(pHtmlFormat, InsideP.ToString());
+            return string.Format(pHtmlFormat, insideParagraph.ToString());
         }
 
         /// <summary>
@@ -90,15 +90,15 @@ namespace Microsoft.Research.Rin.Authoring.Utility
             // xml:space="preserve" keeps leading and trailing spaces of text runs when the XAML is
             // parsed back.
             string pXamlFormat = "<Paragraph xml:space=\"preserve\">{0}</Paragraph>";
-            StringBuilder InsideP = new StringBuilder();
+            StringBuilder insideParagraph = new StringBuilder();
             foreach (var item in this.Children)
             {
-                InsideP.Append(item.ToXamlString());
+                insideParagraph.Append(item.ToXamlString());
             }
 
             // Children are already escaped by their own ToXamlString, so the joined text is
             // inserted as is.
-            return string.Format(pXamlFormat, InsideP.ToString());
+            return string.Format(pXamlFormat, insideParagraph.ToString());
         }
     }
 }

@@ -106,7 +106,7 @@ namespace Microsoft.Research.Rin.Authoring.Utility
                     {
                         XElement xElement = (XElement)n;
 
-                        switch ((n as XElement).Name.LocalName)
+                        switch (xElement.Name.LocalName)
                         {
                             case "i":
                                 // The merge needs the outer style already set; a nested tag of the
@@ -115,9 +115,9 @@ namespace Microsoft.Research.Rin.Authoring.Utility
                                 {
                                     this.FontStyle = Run.Italics;
                                     toContinue = true;
-                                    foreach (XNode nofn in xElement.Nodes())
+                                    foreach (XNode innerNode in xElement.Nodes())
                                     {
-                                        this.Children.Add(DataParser.LoadChildFromHtmlNode(nofn));
+                                        this.Children.Add(DataParser.LoadChildFromHtmlNode(innerNode));
                                     }
 
                                     break;
@@ -132,9 +132,9 @@ namespace Microsoft.Research.Rin.Authoring.Utility
                                 {
                                     this.FontWeight = Run.Bold;
                                     toContinue = true;
-                                    foreach (XNode nofn in xElement.Nodes())
+                                    foreach (XNode innerNode in xElement.Nodes())
                                     {
-                                        this.Children.Add(DataParser.LoadChildFromHtmlNode(nofn));
+                                        this.Children.Add(DataParser.LoadChildFromHtmlNode(innerNode));
                                     }
 
                                     break;
