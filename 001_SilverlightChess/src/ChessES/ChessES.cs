@@ -16,7 +16,7 @@ namespace ChessES
 {
     public partial class ChessES : DiscreteKeyframeESBase, IAuthorableExperienceStream
     {
-        Position p;
+        Position position;
         Searcher searcher;
         MovesList movesList;
 
@@ -42,9 +42,8 @@ namespace ChessES
         /// </summary>
         public KeyframeData GetCapturedKeyframe(KeyframeData keyframeData)
         {
-            XElement xelem = null;
-            xelem = new XElement("kf",
-                            new XAttribute("Fen", p.GetFen()),
+            XElement xelem = new XElement("kf",
+                            new XAttribute("Fen", position.GetFen()),
                             new XAttribute("MoveInfo", txtLastMoveString.Text.Trim())
                             );
             keyframeData.Data["default"] = xelem;
@@ -64,10 +63,10 @@ namespace ChessES
 
             // The Position is shared with the board and the searcher, so later moves and FEN loads
             // reach all three.
-            p = new Position();
-            p.ResetBoard();
-            cb.Position = p;
-            searcher = new Searcher(p);
+            position = new Position();
+            position.ResetBoard();
+            cb.Position = position;
+            searcher = new Searcher(position);
             searcher.AllottedTime = 200;
 
             cb.UserMove += cb_UserMove;
@@ -116,7 +115,7 @@ namespace ChessES
         /// </summary>
         void cb_UserMove(ushort move)
         {
-            p.MakeMove(move);
+            position.MakeMove(move);
             UpdateBoardForNewPosition();
             txtLastMoveString.Text = cb.LastUserMoveNiceString;
 
@@ -139,7 +138,7 @@ namespace ChessES
             {
                 // The search is limited by AllottedTime, set to 200 in Load, and runs on the
                 // calling thread.
-                p.MakeMove(searcher.Search());
+                position.MakeMove(searcher.Search());
                 UpdateBoardForNewPosition();
             }
         }
@@ -148,7 +147,7 @@ namespace ChessES
         {
             buttonUndoLastMove.IsEnabled = cb.CanUndoLastMove;
             // A side-to-move value of 8 is taken as white.
-            bool whitesTurn = p.ToMove == 8;
+            bool whitesTurn = position.ToMove == 8;
             tbNextMove.Text = whitesTurn ? "Next Move: White" : "Next Move: Black";
         }
 
@@ -168,14 +167,14 @@ namespace ChessES
             XElement xElement = keyframeData.Data["default"];
             Debug.WriteLine("Keyframe at chess: " + xElement.ToString());
             string fen = xElement.Attribute("Fen").Value;
-            p.InitializeFromFen(fen);
+            position.InitializeFromFen(fen);
             UpdateBoardForNewPosition();
             movesList.LoadKeyframe(keyframeData);
         }
 
         protected override void ResetUserInterface()
         {
-            p.ResetBoard();
+            position.ResetBoard();
             UpdateBoardForNewPosition();
         }
 

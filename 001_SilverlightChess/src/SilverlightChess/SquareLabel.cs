@@ -50,7 +50,7 @@ namespace SilverlightChess
             if (row == 8)
             {
                 // File letter by column: column 3 shows "d". Column must be 0 to 8.
-                squareBlock.Text = letters.ToCharArray()[column].ToString();
+                squareBlock.Text = letters[column].ToString();
             }
             // The row < 8 check keeps the corner's blank file letter from being overwritten.
             if (column == 8 && row < 8)
